@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+namespace CrazyMinnow.SALSA
+{
+	public class RandomEyesCustomShapeStatus : RandomEyesCustomShape {
+		public UnityEngine.Object instance {get; set;}
+	}
+}

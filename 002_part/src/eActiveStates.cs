@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public enum eActiveStates { Activating, Activated, Deactivating, Deactivated }
