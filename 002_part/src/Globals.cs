@@ -1,11 +1,6 @@
 using UnityEngine;
 
 
-/// <summary>
-/// Possible playmodes for our game
-/// </summary>
-public enum ePlaymode { Playing, Paused, GameOver , Dialogue }
-
 public class Globals : MonoBehaviour {
 	
 	public static crGameKeys MainKeys = null; // the dialogue uses the keys to work out which branch of speech to run
