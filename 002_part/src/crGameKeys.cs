@@ -45,7 +45,7 @@ public class crGameKeys
 					return atIndex;
 				}
 			}
-			setSearchResults(false, keyCount()-1);
+			setSearchResults(false, -1);
 		}
 		else
 			setSearchResults(false, -1);
