@@ -3,19 +3,6 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Receives what the scripts send to an object.
-public class Listener : MonoBehaviour
-{
-	public List<string> received = new List<string>();
-
-	void ProcessKeys(string text) { received.Add("ProcessKeys " + text); }
-	void Salsa_OnTalkStatusChanged(CrazyMinnow.SALSA.SalsaStatus s) { received.Add("talk " + s.talkerName + " " + s.clipName + " " + s.isTalking); }
-	void RandomEyes_OnLookStatusChanged(CrazyMinnow.SALSA.RandomEyesLookStatus s) { received.Add("look " + s.lookPosition); }
-	void RandomEyes_OnCustomShapeChanged(CrazyMinnow.SALSA.RandomEyesCustomShapeStatus s) { received.Add("shape " + s.shapeName + " " + s.isOn); }
-	void SaveAnswer(object answer) { received.Add("SaveAnswer " + string.Join(",", ((System.Collections.IList)answer).Cast<object>())); }
-	void ShowRestart() { received.Add("ShowRestart"); }
-}
-
 public class DialogueTests : Scene
 {
 	crGameKeys keys = new crGameKeys();

@@ -412,6 +412,7 @@ public class crPlayer : MonoBehaviour {
 
 	public void Update()
 	{
+		UpdateActionHUD();
 		GetTalking();
 		TestForKeyPress();
 

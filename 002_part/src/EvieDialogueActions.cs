@@ -305,6 +305,7 @@ public class EvieDialogueActions : MonoBehaviour {
 		{
 				salsa3D.Stop();
 				dlg.OnDialogueEnded();
+				atstart = true;
 
 		}//endif
 		

@@ -50,7 +50,7 @@ public class OmosaTeldazaActions : MonoBehaviour
 			
 			Globals.playMode = ePlaymode.Dialogue;
 			dlg.enabled = true;
-			dlg.StartDialogue(Globals.MainKeys, (int)mouse);
+			dlg.StartDialogue(Globals.MainKeys, (bool)mouse);
 		}
 	}
 	

@@ -32,8 +32,9 @@ namespace UnityEngine
 					coroutines.Remove(c);
 			coroutines.RemoveAll(c => !c.owner);
 			GUI.BeginFrame();
-			foreach (Behaviour b in Running())
-				if (b.enabled) { GUI.BeginScript(); Call(b, "OnGUI"); }
+			// The script with the lower GUI.depth (as last set) takes the click first.
+			foreach (Behaviour b in Running().OrderBy(b => b.guiDepth))
+				if (b.enabled) { GUI.BeginScript(); Call(b, "OnGUI"); b.guiDepth = GUI.depth; }
 			Gizmos.drawn.Clear();
 			foreach (Behaviour b in Running()) if (b.enabled) Call(b, "OnDrawGizmos");
 			foreach (Object o in toDestroy) Remove(o);

@@ -171,6 +171,7 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		bool isEnabled = true;
+		internal int guiDepth;
 
 		// Turning it on calls OnEnable.
 		public bool enabled
