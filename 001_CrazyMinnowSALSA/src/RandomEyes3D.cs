@@ -292,7 +292,7 @@ namespace CrazyMinnow.SALSA
                             if (currentCustomShapeVal > 0)
                             {
                                 currentCustomShapeVal -= customShapes[i].blendSpeed;
-                                if (currentCustomShapeVal < 0)
+                                if (currentCustomShapeVal <= 0)
                                 {
                                     currentCustomShapeVal = 0;
                                     customShapes[i].isOn = false;
@@ -322,7 +322,7 @@ namespace CrazyMinnow.SALSA
                                 if (currentCustomShapeVal > 0)
                                 {
                                     currentCustomShapeVal -= customShapes[i].blendSpeed;
-                                    if (currentCustomShapeVal < 0)
+                                    if (currentCustomShapeVal <= 0)
                                     {
                                         currentCustomShapeVal = 0;
                                         customShapes[i].isOn = false;
