@@ -71,6 +71,7 @@ public class OmosaTests : Scene
 		Frames(130);
 		Assert.Null(GameObject.Find("villageBlock"));
 		Assert.Equal(new Vector3(3, 0, 4), alan.transform.position);
+		Assert.Equal(new Rect(510, 565, 610, 150), Control("box").rect);
 		Input.PressKey("return");
 		Frames(1);
 		Input.Type("Trees");
@@ -84,5 +85,33 @@ public class OmosaTests : Scene
 		Assert.Empty(Application.loadedLevels);
 		Frames(20);
 		Assert.Equal("research_lab", Application.loadedLevels.Single());
+	}
+
+	[Fact]
+	public void LabKeysPostAndTheNamedCharacterWalksThePath()
+	{
+		GameObject village = Make("Village", new Vector3(20, 0, 0));
+		GameObject jennifer = Make("Jennifer", new Vector3(21, 0, 0));
+		jennifer.transform.parent = village.transform;
+		Make("Jennifer", new Vector3(-5, 0, 0));
+		Make("lappy", new Vector3());
+		GameObject elder = Make("Omeweye", new Vector3());
+		elder.transform.parent = village.transform;
+		GameObject hunter = Make("Hunter", new Vector3(), typeof(Alan_animation));
+		Make("AlanPos2", new Vector3(0, 0, 2)); Make("AlanPos3", new Vector3(2, 0, 2));
+		PlayerPrefs.SetString("amy_starttime", "09:30");
+		Dialogue("lab", "actor a Alan", "line", "key start_lab", "key end_lab", "key control Condition5", "key talked hunter", "key talked jennifer", "key move_path Hunter", "say Into the lab");
+		dlg.DialogueHUD.FileName = "lab";
+		alan.GetComponent<crActions>().PerformAction(4);
+		Assert.Equal(1, PlayerPrefs.GetInt("Talk to Alan in the research lab : amy"));
+		Assert.Equal(new[] { "http://vworlds.example/SMR/OmosaTeldaza.php?send_email=1", "username=amy", "starttime=09:30" }, WWW.requests[0]);
+		Assert.Equal(new[] { "question=Condition5", "answer=N/A" }, WWW.requests[1].Skip(1).Take(2));
+		Assert.Equal(new[] { "Talk to your colleague Jennifer", "Watch the video on Jennifer's laptop", "Talk to the village elder" }, gui.GetComponent<taskList>().taskNames);
+		Assert.Same(jennifer.transform, gui.GetComponent<taskList>().taskTargets[0]);
+		Assert.Same(elder.transform, gui.GetComponent<taskList>().taskTargets[2]);
+		Frames(59);
+		Assert.Equal(new Vector3(0.4f, 0, 2), hunter.transform.position);
+		Frames(50);
+		Assert.Equal(new Vector3(2, 0, 2), hunter.transform.position);
 	}
 }

@@ -100,8 +100,8 @@ namespace UnityEngine
 
 		internal static void Call(Component c, string methodName)
 		{
-			MethodInfo m = FindMethod(c.GetType(), methodName, null, false);
-			if (m != null && m.GetParameters().Length == 0 && c is MonoBehaviour) Call(c, m, new object[0]);
+			MethodInfo m = c is MonoBehaviour ? FindMethod(c.GetType(), methodName, null, false) : null;
+			if (m != null) Call(c, m, new object[0]);
 		}
 
 		// As the engine, a script's exception is logged and the frame goes on.

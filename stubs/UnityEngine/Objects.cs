@@ -122,7 +122,6 @@ namespace UnityEngine
 		}
 
 		public void SendMessage(string methodName) { Deliver(methodName, null, false, SendMessageOptions.RequireReceiver, false); }
-		public void SendMessage(string methodName, object value) { Deliver(methodName, value, true, SendMessageOptions.RequireReceiver, false); }
 		public void SendMessage(string methodName, SendMessageOptions options) { Deliver(methodName, null, false, options, false); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Deliver(methodName, value, true, options, false); }
 		public void BroadcastMessage(string methodName) { Deliver(methodName, null, false, SendMessageOptions.RequireReceiver, true); }
