@@ -70,11 +70,11 @@ namespace UnityEngine
 			// As the engine's serializer leaves them: empty arrays and new instances of serializable classes.
 			foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
 			{
-				if (f.IsInitOnly || f.IsNotSerialized || f.GetValue(c) != null) continue;
+				if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(c) != null) continue;
 				Type t = f.FieldType;
 				if (t.IsArray)
 					f.SetValue(c, System.Array.CreateInstance(t.GetElementType(), 0));
-				else if (t.IsClass && (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+				else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
 					f.SetValue(c, Activator.CreateInstance(t));
 			}
 			c.gameObject = this;
