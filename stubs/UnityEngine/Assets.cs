@@ -171,17 +171,14 @@ namespace UnityEngine
 		// Each request: the URL, then the form's fields as name=value.
 		public static List<string[]> requests = new List<string[]>();
 
-		public string url;
 		public string text = "";
 		public string error;
-		public bool isDone = true;
 
 		public WWW(string url) : this(url, null) { }
 
 		// Logs and records the request and answers at once.
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			List<string> request = new List<string> { url };
 			if (form != null) request.AddRange(form.fields);
 			requests.Add(request.ToArray());
