@@ -21,10 +21,8 @@ public partial class _crDialogue
 {
 	virtual public bool OpenFile(String filename, int index)
 	{
-		EndDialogue();
-		destroy();
+		ResetDialogue();
 		currentLine = null;
-		FileIsLoaded = false;
 		TextAsset asset = (TextAsset)Resources.Load(filename, typeof(TextAsset));
 		if (asset == null)
 		{

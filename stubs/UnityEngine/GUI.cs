@@ -39,16 +39,16 @@ namespace UnityEngine
 		// Records the control on screen; true when the mouse lies in it (and in its groups).
 		static bool Record(string kind, Rect rect, string text, string tip)
 		{
-			Rect onScreen = rect;
-			foreach (Rect g in groups) { onScreen.x += g.x; onScreen.y += g.y; }
-			drawn.Add(new DrawnControl { kind = kind, rect = onScreen, text = text });
-			bool under = onScreen.Contains(Mouse());
-			Rect clip = new Rect();
+			float x = 0, y = 0;
+			bool inGroups = true;
 			foreach (Rect g in groups)
 			{
-				clip.x += g.x; clip.y += g.y; clip.width = g.width; clip.height = g.height;
-				under = under && clip.Contains(Mouse());
+				x += g.x; y += g.y;
+				inGroups = inGroups && new Rect(x, y, g.width, g.height).Contains(Mouse());
 			}
+			Rect onScreen = new Rect(rect.x + x, rect.y + y, rect.width, rect.height);
+			drawn.Add(new DrawnControl { kind = kind, rect = onScreen, text = text });
+			bool under = inGroups && onScreen.Contains(Mouse());
 			if (under && tip != null) tooltip = tip;
 			return under;
 		}
