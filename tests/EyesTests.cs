@@ -66,6 +66,41 @@ public class EyesTests : Scene
 		target.transform.position = new Vector3(1, 9, 5);
 		Frames(1);
 		Assert.Equal(new[] { 50f, 0, 20f, 0 }, Look());
+		// A component of 0 sets its shapes to 0 in either mode, not the last target's.
+		target.transform.position = new Vector3(-1, 0, 5);
+		Frames(1);
+		target.transform.position = new Vector3(3, 1, 5);
+		Frames(1);
+		Assert.Equal(new[] { 0, 0, 50f, 0 }, Look());
+		eyes.invertTracking = false;
+		target.transform.position = new Vector3(0, 1, 5);
+		Frames(1);
+		Assert.Equal(new[] { 0, 0, 0, 0f }, Look());
+	}
+
+	[Fact]
+	public void BlinksAndRandomLooksComingBackOnKeepTheirInterval()
+	{
+		Face3D();
+		eyes.eyePosition = Make("Eyes", new Vector3(0, 1, 0));
+		Frames(500);
+		eyes.SetBlink(true);
+		Frames(15);
+		eyes.SetBlink(false);
+		Frames(10);
+		Assert.InRange(receiver.received.Count(m => m == "look Blink"), 1, 2);
+		eyes.SetRandomEyes(true);
+		eyes.SetLookTarget(Make("Target", new Vector3(1, 2, 5)));
+		Frames(500);
+		eyes.SetLookTarget(null);
+		int changes = 0;
+		for (int frame = 0; frame < 12; frame++)
+		{
+			RandomEyesLook.Position last = eyes.lookPosition;
+			Frames(1);
+			if (eyes.lookPosition != last) changes++;
+		}
+		Assert.InRange(changes, 1, 2);
 	}
 
 	[Fact]
@@ -133,6 +168,9 @@ public class EyesTests : Scene
 		Frames(1);
 		Assert.Equal(new Vector3(9, 0.25f, 0), parts[0].transform.position);
 		Assert.Equal(new Vector3(11 - 0.0464238f, 0.1160595f, 0), parts[1].transform.position);
+		eyes.SetLookTarget(Make("Second", new Vector3(9, -5, 0)));
+		Frames(1);
+		Assert.Equal(new Vector3(9, -0.25f, 0), parts[0].transform.position);
 		eyes.SetOrderInLayer(RandomEyes2D.SpriteRend.Eyes, 4);
 		eyes.SetOrderInLayer(RandomEyes2D.SpriteRend.EyeLids, 5);
 		Assert.Equal(new[] { 4, 4, 5, 5 }, parts.Select(p => p.sortingOrder));

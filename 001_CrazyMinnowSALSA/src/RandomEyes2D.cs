@@ -653,7 +653,7 @@ randomEyesStatus.lookPosition = RandomEyesLook.Position.Blink;
                 randomTimer = Time.time;    // reset the random eye timer
                 lookTarget = obj;
             }
-            if(obj != null && lookTarget == null)
+            if(obj != null)
             {
                 blinkTimer = Time.time;     // reset the blink timer
                 randomTimer = Time.time;    // reset the random eye timer
@@ -677,6 +677,7 @@ randomEyesStatus.lookPosition = RandomEyesLook.Position.Blink;
         public void SetBlink(bool status)
         {
             blink = status;
+            blinkTimer = Time.time;     // reset the blink timer
         }
 #endregion
 

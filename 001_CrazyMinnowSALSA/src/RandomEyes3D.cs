@@ -211,7 +211,7 @@ namespace CrazyMinnow.SALSA
             {
                 direction = eyePosition.transform.InverseTransformPoint(lookTarget.transform.position);
 
-                if (direction.y > 0)
+                if (direction.y >= 0)
                 {
                     currentUpVal = lookIncrement * direction.y;
                     currentDownVal = -lookIncrement * direction.y;
@@ -229,7 +229,7 @@ namespace CrazyMinnow.SALSA
                         currentLeftVal = lookIncrement * direction.x;
                         currentRightVal = -lookIncrement * direction.x;
                     }
-                    if (direction.x > 0)
+                    if (direction.x >= 0)
                     {
                         currentLeftVal = lookIncrement * direction.x;
                         currentRightVal = -lookIncrement * direction.x;
@@ -237,7 +237,7 @@ namespace CrazyMinnow.SALSA
                 }
                 else
                 {
-                    if (direction.x > 0)
+                    if (direction.x >= 0)
                     {
                         currentLeftVal = -lookIncrement * direction.x;
                         currentRightVal = lookIncrement * direction.x;
@@ -590,7 +590,11 @@ namespace CrazyMinnow.SALSA
         public void SetLookTarget(GameObject obj)
         {
             if (obj == null && lookTarget != null)
+            {
+                blinkTimer = Time.time;
+                randomTimer = Time.time;
                 lookTarget = obj;
+            }
             if (obj != null)
             {
                 blinkTimer = Time.time;
@@ -609,6 +613,7 @@ namespace CrazyMinnow.SALSA
         public void SetBlink(bool status)
         {
             blink = status;
+            blinkTimer = Time.time;
         }
 
         public void SetCustomShapeRandom(bool status)
