@@ -79,7 +79,7 @@ public class DialogueStyleTests : Scene
 	{
 		GameObject cam = Make("Main Camera", new Vector3(), typeof(Camera));
 		cam.tag = "MainCamera";
-		GameObject npc = Make("Npc", new Vector3(2, 0, 5), typeof(Collider), typeof(crActions), typeof(Type3Actions), typeof(DialogueType3));
+		GameObject npc = Make("Npc", new Vector3(2, 0, 5), typeof(Collider), typeof(SkinnedMeshRenderer), typeof(crActions), typeof(Type3Actions), typeof(DialogueType3));
 		npc.GetComponent<crActions>().CanSpeakTo = true;
 		DisplayType3_ hud = npc.GetComponent<DialogueType3>().DialogueHUD;
 		hud.FileName = "talk";
@@ -97,6 +97,14 @@ public class DialogueStyleTests : Scene
 		ClickOn("No");
 		Frames(1);
 		Assert.Equal("Bad\n", Drawn("Label").Single());
+		Input.Click(100, 100); Frames(1);
+		crActions actions = npc.GetComponent<crActions>();
+		actions.CanSpeakTo = false;
+		actions.CanInteractWith = true;
+		actions.UpdateState();
+		Input.Click(889, 360);
+		Frames(1);
+		Assert.Equal("I till the fields\n", Drawn("Label").Single());
 	}
 
 	[Fact]

@@ -36,7 +36,7 @@ public class Type3Actions : MonoBehaviour {
 		if(dlg) {
 			Globals.playMode = ePlaymode.Dialogue;
 			dlg.enabled = true;
-			dlg.StartDialogue(Globals.MainKeys);
+			dlg.StartDialogue(Globals.MainKeys, (bool)mouse);
 		}
 	}
 	
