@@ -57,6 +57,9 @@ public class EvieTests : Scene
 		Assert.Equal(2, Received().Count(r => r == "ShowRestart"));
 		Assert.Contains("Restart \nSession", Drawn("Button"));
 		Assert.True(camera.GetComponent<BlurEffect>().enabled);
+		ClickOn("Restart \nSession");
+		Frames(1);
+		Assert.Contains("Reply one", Drawn("Button"));
 	}
 
 	[Fact]

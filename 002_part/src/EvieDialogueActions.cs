@@ -102,6 +102,8 @@ public class EvieDialogueActions : MonoBehaviour {
 		{
 			Globals.playMode = ePlaymode.Dialogue;
 			dlg.enabled = true;
+			if (dlg.DialogueHUD.dialogueFiles != null && dlg.DialogueHUD.dialogueFiles.Length > 0)
+				dlg.DialogueHUD.FileName = dlg.DialogueHUD.dialogueFiles[0]; // a session starts at the first file
 			dlg.StartDialogue(Globals.MainKeys);
 		}
 	}
