@@ -54,7 +54,6 @@ static class Program
 		hud.WINpointer = Art("pointer_win");
 		hud.OSXpointer = Art("pointer_osx");
 		hud.dialogueFiles = new[] { "dialogues/greeting", "dialogues/questions", "dialogues/goodbye" };
-		hud.FileName = hud.dialogueFiles[0];
 		doctor.AddComponent<EvieDialogueActions>().salsa3D = salsa;
 		doctor.AddComponent<crActions>().CanSpeakTo = true;
 		doctor.AddComponent<Collider>();

@@ -32,7 +32,6 @@ public class EvieTests : Scene
 		hud.WINpointer = new Texture2D(4, 4) { name = "win" };
 		hud.OSXpointer = new Texture2D(4, 4) { name = "osx" };
 		hud.dialogueFiles = files;
-		hud.FileName = files[0];
 		doctor.SetActive(true);
 		Frames(1);
 	}
