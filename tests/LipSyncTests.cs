@@ -72,6 +72,7 @@ public class LipSyncTests : Scene
 		Salsa3D salsa3D = Make("Three", new Vector3(), typeof(SkinnedMeshRenderer), typeof(Salsa3D)).GetComponent<Salsa3D>();
 		Salsa2D salsa2D = Make("Two", new Vector3(), typeof(Salsa2D)).GetComponent<Salsa2D>();
 		salsa2D.propagateToChildren = true;
+		Make("Quiet", new Vector3(), typeof(SkinnedMeshRenderer), typeof(Salsa3D), typeof(Salsa2D));
 		AudioClip clip = Clip();
 		foreach (dynamic salsa in new object[] { salsa3D, salsa2D })
 		{
@@ -83,6 +84,9 @@ public class LipSyncTests : Scene
 		Until(2);
 		Assert.Equal(new[] { "talk Three speech True", "talk Two speech True", "talk Three speech False", "talk Two speech False" }, receiver.received);
 		Assert.Equal(new[] { "talk Two speech True", "talk Two speech False" }, child.received);
+		Time.timeScale = 0;
+		Frames(1);
+		Assert.Equal(0, Time.timeScale);
 	}
 
 	[Fact]

@@ -80,7 +80,7 @@ public class Listener : MonoBehaviour
 	public List<string> received = new List<string>();
 
 	void ProcessKeys(string text) { received.Add("ProcessKeys " + text); }
-	void Salsa_OnTalkStatusChanged(CrazyMinnow.SALSA.SalsaStatus s) { received.Add("talk " + s.talkerName + " " + s.clipName + " " + s.isTalking); }
+	void Salsa_OnTalkStatusChanged(CrazyMinnow.SALSA.SalsaStatus s) { received.Add("talk " + ((Component)s.instance).gameObject.name + " " + s.clipName + " " + s.isTalking); }
 	void RandomEyes_OnLookStatusChanged(CrazyMinnow.SALSA.RandomEyesLookStatus s) { received.Add("look " + s.lookPosition); }
 	void RandomEyes_OnCustomShapeChanged(CrazyMinnow.SALSA.RandomEyesCustomShapeStatus s) { received.Add("shape " + s.shapeName + " " + s.isOn); }
 	void SaveAnswer(object answer) { received.Add("SaveAnswer " + string.Join(",", ((System.Collections.IList)answer).Cast<object>())); }

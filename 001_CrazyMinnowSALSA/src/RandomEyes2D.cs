@@ -608,7 +608,7 @@ randomEyesStatus.lookPosition = RandomEyesLook.Position.Blink;
             {
                 case SpriteRend.Character:
                     characterLayer = order;
-                    SpriteRenderer spriteRenderChar = this.GetComponent<SpriteRenderer>();
+                    SpriteRenderer spriteRenderChar = character;
                     if(spriteRenderChar)
                         spriteRenderChar.sortingOrder = order;
                     break;

@@ -130,7 +130,7 @@ namespace CrazyMinnow.SALSA
 			if(debug){
 				Time.timeScale = slowTime;
 				audio.pitch = slowTime;
-			}else{
+			}else if(slowTime != 1f){
 				slowTime = 1f;
 				Time.timeScale = slowTime;
 				audio.pitch = slowTime;
@@ -140,10 +140,10 @@ namespace CrazyMinnow.SALSA
 		void TalkStatusChanged()
 		{
 			var salsaStatus = new SalsaStatus();
-			salsaStatus.instance = instance;
+			salsaStatus.instance = this;
 			salsaStatus.talkerName = gameObject.name;
 			salsaStatus.isTalking = isTalking;
-			salsaStatus.clipName = audioClip.name;
+			salsaStatus.clipName = audio.clip.name;
 			if(broadcastReceivers.Length > 0)
 			{
 				if(propagateToChildren)

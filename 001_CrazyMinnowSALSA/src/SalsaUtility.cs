@@ -24,7 +24,7 @@ namespace CrazyMinnow.SALSA
 			
 			// Check if the resources file was found on the DLL
 			if (stream != null)
-			    texture.LoadImage( ReadToEnd( stream ) );
+			    using (stream) texture.LoadImage( ReadToEnd( stream ) );
 			return texture;
 		}
 		
