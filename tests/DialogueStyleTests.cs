@@ -84,11 +84,12 @@ public class DialogueStyleTests : Scene
 		DisplayType3_ hud = npc.GetComponent<DialogueType3>().DialogueHUD;
 		hud.FileName = "talk";
 		hud.textBGBottom = new Texture2D(4, 4) { name = "box" };
+		hud.textBGTop = new Texture2D(4, 4) { name = "top" };
 		Frames(1);
 		Input.Click(889, 360);
 		Frames(1);
 		Assert.Equal("I till the fields\n", Drawn("Label").Single());
-		Assert.Equal(new Rect(480, 395, 610, 320), Avatar("box"));
+		Assert.Equal(new Rect(480, 395, 610, 320), Avatar("top"));
 		Input.Click(100, 100); Frames(1);
 		Assert.Equal(new Rect(480, 565, 610, 150), Avatar("box"));
 		Input.Click(100, 100); Frames(1);

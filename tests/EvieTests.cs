@@ -66,7 +66,7 @@ public class EvieTests : Scene
 	{
 		Png("stoolchart", 300, 280);
 		Dialogue("form", "actor a Evie", "actor b You",
-			"choice 1", "who 1", "say Next", "key showquestion 2", "next 2",
+			"choice 1", "who 1", "say Next", "say Skip", "key showquestion 2", "next 2 2",
 			"choice 2", "who 1", "say Next", "key showcheckbox treatment", "next 3",
 			"choice 3", "who 1", "say Done", "key showcheckbox chart", "next -1");
 		Build("form");
@@ -78,6 +78,7 @@ public class EvieTests : Scene
 		Frames(1);
 		Assert.Equal("Once to three days per week", GUI.drawn.Single(c => c.kind == "Grid selected").text);
 		Assert.Equal(427.4f + 165, Control("Next").rect.y, 1);
+		Assert.Equal(Control("Next").rect.y + Control("Next").rect.height + 5, Control("Skip").rect.y, 1);
 		Assert.Null(Cursor.texture);
 		Rect next = Control("Next").rect;
 		Input.mousePosition = new Vector3(next.x + 5, Screen.height - next.y - 5, 0);

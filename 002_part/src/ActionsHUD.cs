@@ -247,7 +247,7 @@ public class crPlayer : MonoBehaviour {
 
 	private Collider[] NearItems;
 	private List<Collider> ItemsInView = new List<Collider>();
-	private int LastCount = 0;
+	private int LastCount = -1;
 	private int LookingAt = 0;
 	private crActions CurrentItem;
 	//currently like PopHUD, might need changing

@@ -48,9 +48,9 @@ public class DisplayType3_ : _crDialogue {
 			this.avatarRect = new Rect(Screen.width - 185, Screen.height - 185, 180, 180);
 			this.textBGRect = new Rect(Screen.width - 800, Screen.height - 325, 610, 320);
 			this.textPos = new Rect(Screen.width - 780, Screen.height - 310, 575, 315);
-			this.textBackground = this.textBGBottom;
-			this.avatarBG = this.avatarBGBottom;
-			this.highlightBar = this.highlightBarBottom;
+			this.textBackground = this.textBGTop;
+			this.avatarBG = this.avatarBGTop;
+			this.highlightBar = this.highlightBarTop;
 		} else {
 			this.avatarRect = new Rect(Screen.width - 185, Screen.height - 185, 180, 180);
 			this.textBGRect = new Rect(Screen.width - 800, Screen.height - 155, 610, 150);

@@ -53,7 +53,7 @@ public class EvieDialogueActions : MonoBehaviour {
 					"I have always wet at night~I was toilet trained and dry at night for at least 6 months before I started to wet at night~I don't know"
 					,
 					"My underpants or night clothes are usually damp~My underpants and bed or pullups are usually soaked~Sometimes my pants are damp and at other times they are soaked",
-					"Yes, I normally wake up after I wet my bed~My underpants and bed or pullups are usually soaked~No, I sleep through the night even if I have wet my bed",
+					"Yes, I normally wake up after I wet my bed~Sometimes I wake up after I wet my bed~No, I sleep through the night even if I have wet my bed",
 
 					"1-3 times per day~4-7 times per day~more than 7 times per day~I don't know",
 					"Yes~No~I don't know", //stronger urge to wee

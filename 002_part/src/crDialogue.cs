@@ -132,7 +132,7 @@ public partial class _crDialogue
 			return false;
 		else
 			selection = val;
-		return false;
+		return true;
 	}
 
 	virtual public void OptionPrevious()
@@ -177,7 +177,7 @@ public partial class _crDialogue
 		String fullTxt = null;
 		foreach (String s in linesToShow)
 		{
-			fullTxt += s+" ";
+			fullTxt += s+separator;
 		}
 		return fullTxt;
 	}
@@ -271,7 +271,7 @@ public partial class _crDialogue
 			{
 				if (id == currentlySpeakingLine)
 				{
-					if (currentLine.line.length > (startAtIncrement*maxLinesToShow))
+					if (currentLine.line.length > ((startAtIncrement+1)*maxLinesToShow))
 					{
 						startAtIncrement++;
 						mustProcessReq = false;

@@ -124,10 +124,10 @@ public class EvieDialogueStyle_ : _crDialogue{
 				// with 5 pixels between them.
 				float height = GUI.skin.button.CalcHeight(labelText, textPos.width*1.0f);  // calcheight returns the font height given a certain width
 
-				if (displayFormItem) {
+				if (displayFormItem && x == 0) {
 					if (displaySingleAnswer) {
-						// The form widgets are drawn inside the reply loop, once per reply, at the
-						// same spot. The single-answer grid is 30 pixels per question and sets
+						// The form widgets are drawn above the first reply, and the replies stack
+						// below them. The single-answer grid is 30 pixels per question and sets
 						// yValue outright, so 3 questions give a 90-tall grid with buttons from y
 						// 125.
 						selGridInt = GUI.SelectionGrid(new Rect(0,0,textPos.width, 30*displayQuestion.Length), selGridInt, displayQuestion, 1);
@@ -142,9 +142,8 @@ public class EvieDialogueStyle_ : _crDialogue{
 							}
 						}
 						else {
-							// Checkbox rows add to yValue on every pass of the reply loop. Without
-							// an image, displayQuestion needs at least as many entries as
-							// checkboxAnswers.
+							// Each checkbox row adds 25 to yValue. Without an image,
+							// displayQuestion needs at least as many entries as checkboxAnswers.
 							for (int p = 0; p < checkboxAnswers.Length; p++) {
 								checkboxAnswers[p] = (GUI.Toggle(new Rect(0, p*25, 18, 18), checkboxAnswers[p], displayQuestion[p]));
 								yValue += 25;
