@@ -314,7 +314,7 @@ public class crPlayer : MonoBehaviour {
 		
 		NearItems = Physics.OverlapSphere (transform.position, interactDistance); // get list of nearby objects within the interaction distance
 		
-		// only use if something has changed
+		// LastCount stays -1, so the nearby items are checked on every call
 		if (NearItems.Length != LastCount)
 		{
 			ItemsInView.Clear();
