@@ -51,9 +51,9 @@ public class ActionsHUD : MonoBehaviour
 		Rect small_area = new Rect(0, 0, area.width * 0.36f, area.height * 0.36f); // smaller glyph size
 
 		GUI.BeginGroup(area); // begin group to position where we want all of the glyphs
-		DrawGlyph( 0 , 1, 0, (int)(area.height * 0.32f), small_area, "Look at" ); // add the investigate option
-		DrawGlyph( 1 , 2, (int)(area.width * 0.32f), 0, small_area, "Touch/pick up" ); // add the interaction option
-		DrawGlyph( 2 , 4, (int)(area.width * 0.64f), (int)(area.height * 0.32f), small_area, "Talk to" ); // add the speak option
+		DrawGlyph( 0 , (int)eAvailableActions.Look, 0, (int)(area.height * 0.32f), small_area, "Look at" ); // add the investigate option
+		DrawGlyph( 1 , (int)eAvailableActions.Interact, (int)(area.width * 0.32f), 0, small_area, "Touch/pick up" ); // add the interaction option
+		DrawGlyph( 2 , (int)eAvailableActions.SpeakTo, (int)(area.width * 0.64f), (int)(area.height * 0.32f), small_area, "Talk to" ); // add the speak option
 
 		GUI.EndGroup();
 
@@ -122,13 +122,13 @@ public class crActions : MonoBehaviour {
 		int state = 0; // the default state
 
 		if (CanCollect)
-			state = state | 8 ; // add grab option
+			state = state | (int)eAvailableActions.Collect ; // add grab option
 		if (CanSpeakTo)
-			state = state | 4 ; // add speak to option
+			state = state | (int)eAvailableActions.SpeakTo ; // add speak to option
 		if (CanInteractWith)
-			state = state | 2 ; // add interact with option
+			state = state | (int)eAvailableActions.Interact ; // add interact with option
 		if (CanInvestigate)
-			state = state | 1 ; // add investigate option
+			state = state | (int)eAvailableActions.Look ; // add investigate option
 
 		Actions = state; // save this state for later (not strictly needed, but might be useful
 		return Actions; // return the state to whoever asked for it
@@ -158,12 +158,12 @@ public class crActions : MonoBehaviour {
 		// handle mouse clicks
 		mouse_click = true;
 
-		if (  (Actions & 2) == 2 && gameObject.GetComponent<Renderer>().enabled) // default is interact
-		{	PerformAction(2);
+		if (  HasAction(eAvailableActions.Interact) && gameObject.GetComponent<Renderer>().enabled) // default is interact
+		{	PerformAction((int)eAvailableActions.Interact);
 		
 		}
-		if ((Actions & 4) == 4 ) // too ask the doctor to speak to it, forces speaking
-			PerformAction(4);
+		if (HasAction(eAvailableActions.SpeakTo)) // too ask the doctor to speak to it, forces speaking
+			PerformAction((int)eAvailableActions.SpeakTo);
 
 	}
 	
@@ -183,8 +183,8 @@ public class crActions : MonoBehaviour {
                     at_beginning = false;
                     Behaviour blur = (Behaviour)Camera.main.gameObject.GetComponent("BlurEffect");
                     blur.enabled = false; 
-                    if ((Actions & 4) == 4 ) // too ask the doctor to speak to it, forces speaking
-                		PerformAction(4);
+                    if (HasAction(eAvailableActions.SpeakTo)) // too ask the doctor to speak to it, forces speaking
+                		PerformAction((int)eAvailableActions.SpeakTo);
                     
                  }
 	}
@@ -206,17 +206,17 @@ public class crActions : MonoBehaviour {
 		{		
 			switch (state)
 			{
-				case 1:
+				case (int)eAvailableActions.Look:
 					gameObject.BroadcastMessage("Investigate", mouse_click);
 					break;
-				case 2:
+				case (int)eAvailableActions.Interact:
 					gameObject.BroadcastMessage("Interact", mouse_click);
 					break;
-				case 4:
+				case (int)eAvailableActions.SpeakTo:
 					gameObject.BroadcastMessage("SpeakTo", mouse_click);
 					print("speaking");
 					break;
-				case 8:
+				case (int)eAvailableActions.Collect:
 					gameObject.BroadcastMessage("Collect", mouse_click);
 					break;
 			}	
@@ -430,7 +430,7 @@ public class crPlayer : MonoBehaviour {
 		{	
 			if (!CurrentItem.talked)
 			{
-				CurrentItem.PerformAction(4); // talk, want to do every frame
+				CurrentItem.PerformAction((int)eAvailableActions.SpeakTo); // talk, want to do every frame
 				CurrentItem.talked = true;
 			}
 		}		
@@ -454,16 +454,16 @@ public class crPlayer : MonoBehaviour {
 		{
 
 			if ( Input.GetKeyDown("j"))
-				CurrentItem.PerformAction(1);
+				CurrentItem.PerformAction((int)eAvailableActions.Look);
 		
 			if ( Input.GetKeyDown("i"))
-				CurrentItem.PerformAction(2);
+				CurrentItem.PerformAction((int)eAvailableActions.Interact);
 
 			if ( Input.GetKeyDown("l"))
-				CurrentItem.PerformAction(4);	
+				CurrentItem.PerformAction((int)eAvailableActions.SpeakTo);	
 
 			if ( Input.GetKeyDown("k"))
-				CurrentItem.PerformAction(8);		
+				CurrentItem.PerformAction((int)eAvailableActions.Collect);		
 
 
 		}//endif

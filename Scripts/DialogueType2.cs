@@ -12,7 +12,7 @@ public class DialogueType2 : MonoBehaviour
 
 	public virtual void StartDialogue( crGameKeys withKeys )
 	{
-		StartDialogue( withKeys, -3 );
+		StartDialogue( withKeys, crDialogue.gkContinue );
 	}
 	
 	public virtual void StartDialogue( crGameKeys withKeys, int atIndex )

@@ -30,8 +30,7 @@ public class DialogueType3 : MonoBehaviour {
 	}
 
 	public virtual void StartDialogue(crGameKeys withKeys) {
-		// Passes -3 through to OpenFile as the start index.
-		StartDialogue(withKeys,-3);
+		StartDialogue(withKeys, crDialogue.gkContinue);
 	}
 
 	public virtual void StartDialogue(crGameKeys withKeys, int atIndex, bool mouse) {

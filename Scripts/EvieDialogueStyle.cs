@@ -21,7 +21,7 @@ public class EvieDialogueStyle : MonoBehaviour {
 	}
 
 	public virtual void StartDialogue(crGameKeys withKeys) {
-		StartDialogue(withKeys, -3);
+		StartDialogue(withKeys, crDialogue.gkContinue);
 	}
 
 	public virtual void StartDialogue(crGameKeys withKeys, int atIndex) {

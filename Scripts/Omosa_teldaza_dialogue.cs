@@ -33,7 +33,7 @@ public class Omosa_teldaza_dialogue : MonoBehaviour {
 	}
 
 	public virtual void StartDialogue(crGameKeys withKeys) {
-		StartDialogue(withKeys,-3);
+		StartDialogue(withKeys, crDialogue.gkContinue);
 	}
 
 	public virtual void StartDialogue(crGameKeys withKeys, int atIndex, bool mouse) {

@@ -220,14 +220,14 @@ public partial class _crDialogue
 		int startAt = 0;
 		try
 		{
-			if (id == -1)
+			if (id == crDialogue.gkNone)
 			{
 				EndDialogue();
-				return 0;
+				return crDialogue.gkFalse;
 			}
 			else if (id == crDialogue.gkContinue)
 			{
-				if (currentlySpeakingLine > -1)
+				if (currentlySpeakingLine > crDialogue.gkNone)
 					id = currentlySpeakingLine;
 				else
 				{
@@ -256,7 +256,7 @@ public partial class _crDialogue
 				{
 					mustProcessReq = true;
 					startAtIncrement = 0;
-					if (currentlySpeakingLine == -1)
+					if (currentlySpeakingLine == crDialogue.gkNone)
 					{
 						crDialogueLine l = (crDialogueLine)lines[0];
 						startAt = l.id;
@@ -280,7 +280,7 @@ public partial class _crDialogue
 					{
 						Boo.Lang.Builtins.print("Opted to quit rather than speak line "+id);
 						EndDialogue();
-						return -1;
+						return crDialogue.gkNone;
 					}
 				}
 				else
@@ -290,7 +290,7 @@ public partial class _crDialogue
 				}
 				startAt = id;
 			}
-			if (startAt == -1)
+			if (startAt == crDialogue.gkNone)
 			{
 				EndDialogue();
 				return crDialogue.gkNone;
@@ -371,7 +371,7 @@ public partial class _crDialogue
 		{
 			Debug.Log("There was an error when requesting ID: "+id+" continueFrom set to:"+startAt);
 		}
-		return 0;		
+		return crDialogue.gkFalse;		
 	}
 }
 
