@@ -608,9 +608,8 @@ randomEyesStatus.lookPosition = RandomEyesLook.Position.Blink;
             {
                 case SpriteRend.Character:
                     characterLayer = order;
-                    SpriteRenderer spriteRenderChar = character;
-                    if(spriteRenderChar)
-                        spriteRenderChar.sortingOrder = order;
+                    if(character)
+                        character.sortingOrder = order;
                     break;
                 case SpriteRend.Eyes:
                     if(eyes.Length > 0)

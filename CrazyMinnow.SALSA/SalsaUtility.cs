@@ -75,40 +75,31 @@ namespace CrazyMinnow.SALSA
 		public static float LerpRangeOfMotion(float currentVal, float blendSpeed, float rangeOfMotion, 
 		                                      BlendDirection blendDirection)
 		{
-			var current = currentVal;
-			var speed = blendSpeed;
-			var range = rangeOfMotion;
-			var direction = blendDirection;
-
 			// hard clamp value check
-			current = ClampValue(current, 100);
-			if(current > range)
+			currentVal = ClampValue(currentVal, 100);
+			if(currentVal > rangeOfMotion)
 			{
-				current -= speed;
+				currentVal -= blendSpeed;
 			}
 			else 
 			{
-				if(direction == BlendDirection.Increment)
+				if(blendDirection == BlendDirection.Increment)
 				{
-					current += speed;
+					currentVal += blendSpeed;
 				}
 				else 
 				{
-					current -= speed;
+					currentVal -= blendSpeed;
 				}
-				current = ClampValue(current, range);
+				currentVal = ClampValue(currentVal, rangeOfMotion);
 			}
-			return current;
+			return currentVal;
 		}
 		
 		public static float ClampValue(float currentVal, float rangeOfMotion)
 		{
-			var current = currentVal;
-			var rom = rangeOfMotion;
-			
 			// hard clamp value check
-			current = Mathf.Clamp(current, 0, rom);
-			return current;
+			return Mathf.Clamp(currentVal, 0, rangeOfMotion);
 		}
 	}
 }

@@ -160,16 +160,14 @@ public class EvieDialogueActions : MonoBehaviour {
 			case "play_audio":
 				// play the audio that's at the place given
 
-				string iter = keys[2].ToString();
-				
 				// have to move to question_speechbubbles (vs question_audio), so that the UI shows up correctly
-				dlg.DialogueHUD.currentQuestionNum = keys[1] + "_" + iter;
+				dlg.DialogueHUD.currentQuestionNum = keys[1] + "_" + keys[2];
 
-				string audio_loc = "audio_files/" + keys[1] + "/" + keys[1] + iter;
-				AudioClip path = Resources.Load(audio_loc, typeof(AudioClip)) as AudioClip;
-				if (path)
+				string audio_loc = "audio_files/" + keys[1] + "/" + keys[1] + keys[2];
+				AudioClip clip = Resources.Load(audio_loc, typeof(AudioClip)) as AudioClip;
+				if (clip)
 				{
-					salsa3D.SetAudioClip(path);
+					salsa3D.SetAudioClip(clip);
 					salsa3D.Play();
 					playing = true;
 				}
@@ -211,8 +209,7 @@ public class EvieDialogueActions : MonoBehaviour {
 			case "numchoices":
 				
 				next_progress = cur_progress = 0;
-				string iter1 = keys[1].ToString();
-				progress_sections = int.Parse(iter1);
+				progress_sections = int.Parse(keys[1]);
 			
 			//display the number of choices
 			break;
@@ -220,18 +217,14 @@ public class EvieDialogueActions : MonoBehaviour {
 			case "choicenum":
 				// current question in the list
 				
-				string iter2 = keys[1].ToString();
-				next_progress = int.Parse(iter2);
+				next_progress = int.Parse(keys[1]);
 				cur_progress = next_progress-1;
 			break;
 
 			//sets up the questions to use and ensures the required flag is set
 			case "showquestion":
 
-				string cur_which = keys[1].ToString();
-				int cur_which_int = int.Parse(cur_which);
-
-				string value = questions[cur_which_int-1]; //minus 1 due to staring from 0 with the array
+				string value = questions[int.Parse(keys[1])-1]; //minus 1 due to staring from 0 with the array
 				string[] items = value.Split('~');
 
 				dlg.DialogueHUD.displayFormItem = true;

@@ -46,8 +46,7 @@ public class EvieDialogueStyle : MonoBehaviour {
 			int currentI = System.Array.IndexOf(DialogueHUD.dialogueFiles, DialogueHUD.FileName);
 			if (currentI < DialogueHUD.dialogueFiles.Length-1) {
 				// get next file name in list
-				int nextIndex = currentI + 1;
-				DialogueHUD.FileName = DialogueHUD.dialogueFiles[nextIndex];
+				DialogueHUD.FileName = DialogueHUD.dialogueFiles[currentI + 1];
 				print(DialogueHUD.FileName);
 				Globals.playMode = ePlaymode.Dialogue;
 				this.enabled = true;

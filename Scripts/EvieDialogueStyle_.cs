@@ -122,7 +122,7 @@ public class EvieDialogueStyle_ : _crDialogue{
 				GUIContent labelText = new GUIContent(currentOptions(x));
 				// Each reply button is sized to its wrapped text, and yValue stacks the buttons
 				// with 5 pixels between them.
-				float height = GUI.skin.button.CalcHeight(labelText, textPos.width*1.0f);  // calcheight returns the font height given a certain width
+				float height = GUI.skin.button.CalcHeight(labelText, textPos.width);  // calcheight returns the font height given a certain width
 
 				if (displayFormItem && x == 0) {
 					if (displaySingleAnswer) {
@@ -158,8 +158,7 @@ public class EvieDialogueStyle_ : _crDialogue{
 				if (GUI.Button(groupRect, new GUIContent(currentOptions(x), "highlight"))) {
 					// SaveAnswer receives an array of currentQuestionNum and the reply index, sent
 					// before OptionSelect and Speak advance the conversation.
-					UnityScript.Lang.Array saveU = new UnityScript.Lang.Array(new object[] {currentQuestionNum, x});
-					parent.BroadcastMessage("SaveAnswer", saveU);
+					parent.BroadcastMessage("SaveAnswer", new UnityScript.Lang.Array(new object[] {currentQuestionNum, x}));
 
 					OptionSelect(x);
 					base.Speak();

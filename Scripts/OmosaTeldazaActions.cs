@@ -66,7 +66,7 @@ public class OmosaTeldazaActions : MonoBehaviour
 	
 	public virtual void ProcessKeys(string @params)
 	{
-		var tokens = @params.Split(" "[0]);
+		var tokens = @params.Split(' ');
 		var user = PlayerPrefs.GetString("current_user");
 		
 		switch (tokens[0])

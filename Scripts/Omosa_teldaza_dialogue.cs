@@ -51,8 +51,7 @@ public class Omosa_teldaza_dialogue : MonoBehaviour {
 			string username = PlayerPrefs.GetString("current_user");
 			// When nothing is stored under the key, GetString gives an empty string, FileName
 			// becomes empty and the branch below resumes play.
-			string c = PlayerPrefs.GetString(username+"_condition");
-			DialogueHUD.FileName = c;
+			DialogueHUD.FileName = PlayerPrefs.GetString(username+"_condition");
 		}
 		if (DialogueHUD.FileName != string.Empty) {
 			DialogueHUD.parent = this.gameObject;

@@ -41,9 +41,7 @@ public class Type3Actions : MonoBehaviour {
 	}
 	
 	public virtual void ProcessKeys(string @params) {
-		UnityScript.Lang.Array Okeys = (UnityScript.Lang.Array)@params.Split(new char[] {
-			" "[0]
-		});
+		UnityScript.Lang.Array keys = @params.Split(' ');
 	}
 	
 	public virtual void Main() {

@@ -49,61 +49,61 @@ public class collectActions : MonoBehaviour
 		}
 	}
 
-	public void ProcessKeys(String name)
+	public void ProcessKeys(String @params)
 	{
-		var str = (name as string).Split(" "[0]);
+		var tokens = @params.Split(' ');
 		
-		switch (str[0])
+		switch (tokens[0])
 		{
 			case "collect":
 			
 			    GameObject go = GameObject.FindWithTag ("Player");
-				Component cmp = go.GetComponent("trackUser");
+				trackUser tracker = (trackUser)go.GetComponent("trackUser");
         
-				switch(str[1])
+				switch(tokens[1])
 				{
 				case "ecologist":
                     transform.gameObject.renderer.enabled = false;
-					switch (str[2])
+					switch (tokens[2])
 					{
 					case "bookCharlieNotes":
                         PlayerPrefs.SetInt(PlayerPrefs.GetString("current_user")+"-ecologist_notes", (int)Time.time);
                         UnityScript.Lang.Array collect_notes = new UnityScript.Lang.Array(new System.Object[] { Time.time, "ecologist notes" });
-                        cmp.GetType().GetField("inventory_items").GetValue(cmp).GetType().InvokeMember("Push", System.Reflection.BindingFlags.InvokeMethod, null, cmp.GetType().GetField("inventory_items").GetValue(cmp), new System.Object[] { collect_notes });
+                        tracker.inventory_items.Push(collect_notes);
 						break;
 					case "clipboard_tree_ring_data":
                         PlayerPrefs.SetInt(PlayerPrefs.GetString("current_user") + "-tree_ring_data", (int)Time.time);
                         UnityScript.Lang.Array collect_ring_data = new UnityScript.Lang.Array(new System.Object[] { Time.time, "tree ring data" });
-                        cmp.GetType().GetField("inventory_items").GetValue(cmp).GetType().InvokeMember("Push", System.Reflection.BindingFlags.InvokeMethod, null, cmp.GetType().GetField("inventory_items").GetValue(cmp), new System.Object[] { collect_ring_data });
+                        tracker.inventory_items.Push(collect_ring_data);
 						break;
 					}
 						break;
 				
 				case "climatologist":
                     transform.gameObject.renderer.enabled = false;
-					switch (str[2])
+					switch (tokens[2])
 					{
 					case "bookZafirahNotes":
                         PlayerPrefs.SetInt(PlayerPrefs.GetString("current_user") + "-climatologist_notes", (int)Time.time);
                         UnityScript.Lang.Array collect_notes2 = new UnityScript.Lang.Array(new System.Object[] { Time.time, "climatologist notes" });
-                        cmp.GetType().GetField("inventory_items").GetValue(cmp).GetType().InvokeMember("Push", System.Reflection.BindingFlags.InvokeMethod, null, cmp.GetType().GetField("inventory_items").GetValue(cmp), new System.Object[] { collect_notes2 });
+                        tracker.inventory_items.Push(collect_notes2);
 						break;
 					case "rain_data":
                         PlayerPrefs.SetInt(PlayerPrefs.GetString("current_user") + "-rain_data", (int)Time.time);
                         UnityScript.Lang.Array collect_data = new UnityScript.Lang.Array(new System.Object[] { Time.time, "rainfall data" });
-                        cmp.GetType().GetField("inventory_items").GetValue(cmp).GetType().InvokeMember("Push", System.Reflection.BindingFlags.InvokeMethod, null, cmp.GetType().GetField("inventory_items").GetValue(cmp), new System.Object[] { collect_data });
+                        tracker.inventory_items.Push(collect_data);
 						break;
 					}
 					break;
 				
 				case "village":
                     transform.gameObject.renderer.enabled = false;
-					switch (str[2])
+					switch (tokens[2])
 					{
 					case "fieldNotes":
                         PlayerPrefs.SetInt(PlayerPrefs.GetString("current_user") + "-village_field_notes", (int)Time.time);
                         UnityScript.Lang.Array collect_notes3 = new UnityScript.Lang.Array(new System.Object[] { Time.time, "village field notes" });
-                        cmp.GetType().GetField("inventory_items").GetValue(cmp).GetType().InvokeMember("Push", System.Reflection.BindingFlags.InvokeMethod, null, cmp.GetType().GetField("inventory_items").GetValue(cmp), new System.Object[] { collect_notes3 });
+                        tracker.inventory_items.Push(collect_notes3);
                         break;
 					}
 					break;

@@ -309,8 +309,7 @@ public partial class _crDialogue
 					for (int x=0; x<currentLine.requirements.length; x++)
 					{
 						crDialogueReq r = (crDialogueReq)currentLine.requirements[x];
-						String ky = r.kind;
-						switch(ky)
+						switch(r.kind)
 						{
 							case "+":
 								if (gameKeysInUse.doesNotHave(r.name, r.value))
@@ -334,8 +333,7 @@ public partial class _crDialogue
 					for (int x=0; x<currentLine.keys.length; x++)
 					{
 						crDialogueKey r = (crDialogueKey)currentLine.keys[x];
-						String ky = r.kind;
-						switch(ky)
+						switch(r.kind)
 						{
 							case "+":
 								gameKeysInUse.add(r.name, UnityBuiltins.parseInt(r.value));
