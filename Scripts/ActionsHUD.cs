@@ -281,7 +281,7 @@ public class crPlayer : MonoBehaviour {
 
 	public void TestItemsInView()
 	{	
-		Vector3 Rot;
+		Vector3 toItem;
 		Vector3 lookat;
 		float angle;
 		Vector3 pos1;
@@ -292,9 +292,9 @@ public class crPlayer : MonoBehaviour {
 			pos1 = new Vector3( item.transform.position.x, 0, item.transform.position.z);
 			pos2 = new Vector3(transform.position.x, 0 , transform.position.z);
 		
-			Rot = pos1 - pos2; // position relative to the player
+			toItem = pos1 - pos2; // position relative to the player
 			lookat = transform.forward; // which way is the player looking
-			angle = Vector3.Angle(Rot, lookat); // how much rotation is needed to face the plyer towards the object
+			angle = Vector3.Angle(toItem, lookat); // how much rotation is needed to face the plyer towards the object
 	
 			// check if the angle is within a LookAngle on each side
 			if ( angle < LookAngle && angle > - LookAngle) 
@@ -306,7 +306,7 @@ public class crPlayer : MonoBehaviour {
 
 	public void UpdateActionHUD()
 	{
-		Vector3 Rot;
+		Vector3 toItem;
 		Vector3 lookat;
 		float angle;
 		Vector3 pos1;
@@ -323,9 +323,9 @@ public class crPlayer : MonoBehaviour {
 			{
 				pos1 = new Vector3( item.transform.position.x, 0, item.transform.position.z);
 				pos2 = new Vector3(transform.position.x, 0 , transform.position.z);
-				Rot = pos1 - pos2; // position relative to the player
+				toItem = pos1 - pos2; // position relative to the player
 				lookat = transform.forward; // which way is the player looking
-				angle = Vector3.Angle(Rot, lookat); // how much rotation is needed to face the plyer towards the object
+				angle = Vector3.Angle(toItem, lookat); // how much rotation is needed to face the plyer towards the object
 
 				// check if the angle is within a LookAngle on each side
 				if ( angle < LookAngle && angle > - LookAngle) 
@@ -364,9 +364,9 @@ public class crPlayer : MonoBehaviour {
 	{
 		//from array of items in view, picks the closest
 		float dist = Mathf.Infinity; // set out distance to infinity , so that anything should be closer
-		float i;
-		int j = 0;
-		int k = 0;
+		float itemDist;
+		int index = 0;
+		int closest = 0;
 
 		// if no items, clear the look at item
 		if (ItemsInView.Count == 0)
@@ -375,16 +375,16 @@ public class crPlayer : MonoBehaviour {
 		{
 			foreach (Collider item in ItemsInView) // check the distance of everything and find the closest
 			{
-				i =  (item.transform.position - this.transform.position).sqrMagnitude;
+				itemDist =  (item.transform.position - this.transform.position).sqrMagnitude;
 				
-					if ( i < dist)
+					if ( itemDist < dist)
 					{	
-						k = j;
-						dist = i;
+						closest = index;
+						dist = itemDist;
 					}
-					j++;
+					index++;
 			}
-			LookAtItem(k); // look at the closest item, in previous test 
+			LookAtItem(closest); // look at the closest item, in previous test 
 		}
 	}
 

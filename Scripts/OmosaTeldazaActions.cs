@@ -99,7 +99,7 @@ public class OmosaTeldazaActions : MonoBehaviour
 				StartCoroutine(submitValue(tokens[1]));
 			break;
 			
-			case "goto": // Fade to scri
+			case "goto": // Fade out, then load the research lab
 				fadeOut = true;
 				dropoff_name = "dropoff_" + tokens[1];
 			break;

@@ -26,7 +26,7 @@ public class crGameKeys
 	
 	virtual public int find(String name)
 	{
-		String ma = null;		
+		String keyName = null;		
 		crKeyVal k = null;
 		if (!caseSensitive)
 			name = name.ToLower();
@@ -36,10 +36,10 @@ public class crGameKeys
 			{
 				k = (crKeyVal)allKeys[i];				
 				if (!caseSensitive)
-					ma = k.getName().ToLower();
+					keyName = k.getName().ToLower();
 				else
-					ma = k.getName();
-				if (ma == name)
+					keyName = k.getName();
+				if (keyName == name)
 				{
 					setSearchResults(true, i);
 					return atIndex;
