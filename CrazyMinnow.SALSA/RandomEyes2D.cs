@@ -646,13 +646,7 @@ randomEyesStatus.lookPosition = RandomEyesLook.Position.Blink;
          */
         public void SetLookTarget(GameObject obj)
         {
-            if(obj == null && lookTarget != null)
-            {
-                blinkTimer = Time.time;     // reset the blink timer
-                randomTimer = Time.time;    // reset the random eye timer
-                lookTarget = obj;
-            }
-            if(obj != null)
+            if(obj != null || lookTarget != null)
             {
                 blinkTimer = Time.time;     // reset the blink timer
                 randomTimer = Time.time;    // reset the random eye timer

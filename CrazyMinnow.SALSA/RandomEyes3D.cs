@@ -589,13 +589,7 @@ namespace CrazyMinnow.SALSA
 
         public void SetLookTarget(GameObject obj)
         {
-            if (obj == null && lookTarget != null)
-            {
-                blinkTimer = Time.time;
-                randomTimer = Time.time;
-                lookTarget = obj;
-            }
-            if (obj != null)
+            if (obj != null || lookTarget != null)
             {
                 blinkTimer = Time.time;
                 randomTimer = Time.time;
